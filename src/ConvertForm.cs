@@ -509,7 +509,7 @@ namespace bravonex
                                     {
                                         using (System.Drawing.Bitmap myBitmap = new System.Drawing.Bitmap(Temp_TIFF))
                                         {
-                                            myBitmap.Save(out_path + png_file + ".jpg", ImageFormat.Jpeg);
+                                            myBitmap.Save(System.IO.Path.GetFullPath(out_path + png_file + ".jpg"), ImageFormat.Jpeg);
                                         }
                                     }
                                     catch
@@ -522,7 +522,7 @@ namespace bravonex
                                     {
                                         using (System.Drawing.Bitmap myBitmap = new System.Drawing.Bitmap(Temp_TIFF))
                                         {
-                                            myBitmap.Save(out_path + png_file + ".png", ImageFormat.Png);
+                                            myBitmap.Save(System.IO.Path.GetFullPath(out_path + png_file + ".png"), ImageFormat.Png);
                                         }
                                     }
                                     catch
@@ -539,7 +539,7 @@ namespace bravonex
                                             // in the folder root, so the relative src in the HTML
                                             // points at the image.
                                             string htm_file = @"images\" + png_file + ".jpg";
-                                            myBitmap.Save(out_path + htm_file, ImageFormat.Jpeg);
+                                            myBitmap.Save(System.IO.Path.GetFullPath(out_path + htm_file), ImageFormat.Jpeg);
 
                                             string input = "<html><title>" + png_file + "</title><body><img src=\"" + htm_file + "\" style=\"height:100%\" /></body></html>";
                                             System.IO.File.WriteAllText(out_path + png_file + ".html", input);
