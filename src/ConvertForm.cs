@@ -208,18 +208,18 @@ namespace bravonex
             }
             else
             {
-                // Folder paths must end with a backslash because output file names are appended to
-                // them directly.
-                if (!outputTextBox.Text.EndsWith("\\"))
-                    outputTextBox.Text += "\\";
-                out_path = outputTextBox.Text;
-
                 if (string.IsNullOrEmpty(out_path))
                 {
                     MessageBox.Show("Please input a output folder.", 
                         "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
                 }
+
+                // Folder paths must end with a backslash because output file names are appended to
+                // them directly.
+                if (!outputTextBox.Text.EndsWith("\\"))
+                    outputTextBox.Text += "\\";
+                out_path = outputTextBox.Text;
 
                 if (!System.IO.Directory.Exists(out_path))
                 {
@@ -267,7 +267,7 @@ namespace bravonex
 
             List<int> pages = new List<int>();
             multipleTextBox.Text = multipleTextBox.Text.Trim();
-            if (multipleRadioButton.Checked && !string.IsNullOrEmpty(multipleTextBox.Text))
+            if (multipleRadioButton.Checked)
             {
                 // Tokens that do not parse, including empty ones from repeated separators, are
                 // skipped. Out-of-range pages and duplicates are dropped, and the typed order is
@@ -660,7 +660,7 @@ namespace bravonex
                 outputGroupBox.Enabled = true;
                 convertButton.Enabled = true;
                 closeButton.Enabled = true;
-                stopButton.Enabled = true;
+                stopButton.Enabled = false;
 
                 progressBar.Value = progressBar.Minimum;
                 progressGroupBox.Text = "Progress";
