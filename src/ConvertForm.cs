@@ -980,12 +980,12 @@ namespace bravonex
                                             if (int.TryParse(page, out page_count))
                                             {
                                                 flag = true;
-                                                // A count not above Minimum leaves Maximum at 1000.
+                                                // A count below Minimum leaves Maximum at 1000.
                                                 // The end value is still moved to whatever Maximum
                                                 // now is.
-                                                if (page_count > startNumericUpDown.Minimum)
+                                                if (page_count >= startNumericUpDown.Minimum)
                                                     startNumericUpDown.Maximum = page_count;
-                                                if (page_count > endNumericUpDown.Minimum)
+                                                if (page_count >= endNumericUpDown.Minimum)
                                                     endNumericUpDown.Maximum = page_count;
                                                 endNumericUpDown.Value = endNumericUpDown.Maximum;
                                                 break;
@@ -1053,9 +1053,9 @@ namespace bravonex
                         if (int.TryParse(page, out page_count))
                         {
                             flag = true;
-                            if (page_count > startNumericUpDown.Minimum)
+                            if (page_count >= startNumericUpDown.Minimum)
                                 startNumericUpDown.Maximum = page_count;
-                            if (page_count > endNumericUpDown.Minimum)
+                            if (page_count >= endNumericUpDown.Minimum)
                                 endNumericUpDown.Maximum = page_count;
                             endNumericUpDown.Value = endNumericUpDown.Maximum;
                         }
@@ -1095,9 +1095,9 @@ namespace bravonex
 
                                                 flag = true;
                                                 page_count = i;
-                                                if (page_count > startNumericUpDown.Minimum)
+                                                if (page_count >= startNumericUpDown.Minimum)
                                                     startNumericUpDown.Maximum = page_count;
-                                                if (page_count > endNumericUpDown.Minimum)
+                                                if (page_count >= endNumericUpDown.Minimum)
                                                     endNumericUpDown.Maximum = page_count;
                                                 endNumericUpDown.Value = endNumericUpDown.Maximum;
                                                 break;

@@ -199,6 +199,7 @@ namespace bravonex.Tests
         {
             Open(Path.Combine(Data, "p1.djvu"));
             Assert.Empty(boxes);
+            Assert.Equal(1, Get<NumericUpDown>("endNumericUpDown").Maximum);
             string notDjVu = Path.Combine(dir, "notes.djvu");
             File.WriteAllText(notDjVu, "not a DjVu file");
             Open(notDjVu);
