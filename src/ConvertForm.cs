@@ -510,6 +510,7 @@ namespace bravonex
                                         using (System.Drawing.Bitmap myBitmap = new System.Drawing.Bitmap(Temp_TIFF))
                                         {
                                             myBitmap.Save(System.IO.Path.GetFullPath(out_path + png_file + ".jpg"), ImageFormat.Jpeg);
+                                            done = true;
                                         }
                                     }
                                     catch
@@ -523,6 +524,7 @@ namespace bravonex
                                         using (System.Drawing.Bitmap myBitmap = new System.Drawing.Bitmap(Temp_TIFF))
                                         {
                                             myBitmap.Save(System.IO.Path.GetFullPath(out_path + png_file + ".png"), ImageFormat.Png);
+                                            done = true;
                                         }
                                     }
                                     catch
@@ -543,6 +545,7 @@ namespace bravonex
 
                                             string input = "<html><title>" + png_file + "</title><body><img src=\"" + htm_file + "\" style=\"height:100%\" /></body></html>";
                                             System.IO.File.WriteAllText(out_path + png_file + ".html", input);
+                                            done = true;
                                         }
                                     }
                                     catch
@@ -563,9 +566,8 @@ namespace bravonex
                             Page_Count++;
                             ShowPageCount();
                         }
-                        // Set once the loop ends, whatever the outcome of each page, because
-                        // per-page failures are swallowed.
-                        done = true;
+                        // done was set by each page that was saved; per-page failures are
+                        // swallowed, so a run that saved no page shows no success.
                     }
                 }
                 catch

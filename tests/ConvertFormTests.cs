@@ -308,6 +308,16 @@ namespace bravonex.Tests
             Convert("jpg", folder);
             Assert.Equal("Question: Some output files already exists, do you want to overwrite it?", boxes[0]);
             AssertPages(folder, ImageFormat.Jpeg, ".jpg", 1, 2, 3);
+
+            // A file that no page renders from leaves no image and claims no success.
+            string notDjVu = Path.Combine(dir, "notes.djvu");
+            File.WriteAllText(notDjVu, "not a DjVu file");
+            Open(notDjVu);
+            Get<RadioButton>("rangeRadioButton").Checked = true;
+            Get<NumericUpDown>("endNumericUpDown").Value = 1;
+            Convert("jpg", Path.Combine(dir, "none"));
+            Assert.Empty(boxes);
+            Assert.Empty(Directory.GetFiles(Path.Combine(dir, "none")));
         }
 
         [Fact]
