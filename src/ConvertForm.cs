@@ -443,15 +443,19 @@ namespace bravonex
 
                         if (epubRadioButton.Checked)
                         {
-                            // A temp folder name is built from a temp file name minus ".tmp". If a
-                            // folder with that name already exists, about 100 more names are tried
-                            // before giving up.
-                            out_path = System.IO.Path.GetTempFileName().Replace(".tmp", "");
+                            // A temp folder name is built from a temp file name minus ".tmp", and
+                            // the empty temp file is deleted. If a folder with that name already
+                            // exists, about 100 more names are tried before giving up.
+                            out_path = System.IO.Path.GetTempFileName();
+                            System.IO.File.Delete(out_path);
+                            out_path = out_path.Replace(".tmp", "");
                             int j = 0;
                             while (System.IO.Directory.Exists(out_path))
                             {
                                 j++;
-                                out_path = System.IO.Path.GetTempFileName().Replace(".tmp", "");
+                                out_path = System.IO.Path.GetTempFileName();
+                                System.IO.File.Delete(out_path);
+                                out_path = out_path.Replace(".tmp", "");
                                 if (j > 100)
                                     break;
                             }
@@ -711,7 +715,9 @@ namespace bravonex
         /// </summary>
         private bool ConvertDjVutoTiff(string file, int page)
         {
-            Temp_TIFF = System.IO.Path.GetTempFileName().Replace(".tmp", ".tiff");
+            Temp_TIFF = System.IO.Path.GetTempFileName();
+            System.IO.File.Delete(Temp_TIFF);
+            Temp_TIFF = Temp_TIFF.Replace(".tmp", ".tiff");
             
             // Any file already at the .tiff path is removed, so that a file there afterwards can
             // only have come from ddjvu.
@@ -928,7 +934,9 @@ namespace bravonex
             multipleTextBox.Text = "";
             allPagesRadioButton_CheckedChanged(null, null);
 
-            Temp_IFF = System.IO.Path.GetTempFileName().Replace(".tmp", ".iff");
+            Temp_IFF = System.IO.Path.GetTempFileName();
+            System.IO.File.Delete(Temp_IFF);
+            Temp_IFF = Temp_IFF.Replace(".tmp", ".iff");
 
             if (System.IO.File.Exists(Temp_IFF))
             {
@@ -1019,7 +1027,9 @@ namespace bravonex
             // renders here is only a probe and is deleted.
             if (!flag)
             {
-                Temp_TIFF = System.IO.Path.GetTempFileName().Replace(".tmp", ".tiff");
+                Temp_TIFF = System.IO.Path.GetTempFileName();
+                System.IO.File.Delete(Temp_TIFF);
+                Temp_TIFF = Temp_TIFF.Replace(".tmp", ".tiff");
                 if (System.IO.File.Exists(Temp_TIFF))
                 {
                     try

@@ -335,6 +335,7 @@ namespace bravonex.Tests
         [Fact]
         public void ConvertToEpubBuildsABookOfEveryPageWithItsImage()
         {
+            string[] temps = Directory.GetFiles(Path.GetTempPath(), "*.tmp");
             Open(Book);
             string epub = Path.Combine(dir, "book.epub");
             Convert("epub", epub);
@@ -359,6 +360,7 @@ namespace bravonex.Tests
                     using (Stream image = zip.GetEntry("images/page - " + page + ".jpg").Open())
                         AssertImage(new MemoryStream(new BinaryReader(image).ReadBytes(1 << 20)), ImageFormat.Jpeg, page);
             }
+            Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "*.tmp").Except(temps));
         }
 
         [Fact]
