@@ -542,12 +542,12 @@ namespace bravonex
                                         using (Bitmap myBitmap = new System.Drawing.Bitmap(Temp_TIFF))
                                         {
                                             // The image goes under images\ and the page HTML sits
-                                            // in the folder root, so the relative src in the HTML
-                                            // points at the image.
+                                            // in the folder root, so the relative src in the HTML,
+                                            // with a URL's slash, points at the image.
                                             string htm_file = @"images\" + png_file + ".jpg";
                                             myBitmap.Save(System.IO.Path.GetFullPath(out_path + htm_file), ImageFormat.Jpeg);
 
-                                            string input = "<html><title>" + png_file + "</title><body><img src=\"" + htm_file + "\" style=\"height:100%\" /></body></html>";
+                                            string input = "<html><title>" + png_file + "</title><body><img src=\"" + htm_file.Replace('\\', '/') + "\" style=\"height:100%\" /></body></html>";
                                             System.IO.File.WriteAllText(out_path + png_file + ".html", input);
                                             done = true;
                                         }

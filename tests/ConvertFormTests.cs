@@ -359,6 +359,7 @@ namespace bravonex.Tests
                 for (int page = 1; page <= 3; page++)
                     using (Stream image = zip.GetEntry("images/page - " + page + ".jpg").Open())
                         AssertImage(new MemoryStream(new BinaryReader(image).ReadBytes(1 << 20)), ImageFormat.Jpeg, page);
+                Assert.Contains("<img src=\"images/page - 1.jpg\"", new StreamReader(zip.GetEntry("page - 1.html").Open()).ReadToEnd());
             }
             Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "*.tmp").Except(temps));
         }
