@@ -429,7 +429,7 @@ namespace bravonex
 
                                 // The user is asked only once, at the first existing page file.
                                 // Yes overwrites all of them; No cancels the whole run.
-                                if (System.IO.File.Exists(out_path + "page" + " - " + page.ToString() + pic_format))
+                                if (System.IO.File.Exists(out_path + "page" + " - " + page.ToString().PadLeft((int)(Page_Total.ToString().Length), '0') + pic_format))
                                 {
                                     if (MessageBox.Show("Some output files already exists, do you want to overwrite it?", 
                                         "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
