@@ -865,10 +865,11 @@ namespace bravonex
 
             string output = null;
             StreamReader reader = null;
+            System.Diagnostics.Process p = null;
 
             try
             {
-                System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi);
+                p = System.Diagnostics.Process.Start(psi);
                 // Without verbose, the whole stderr text is returned once the process has exited.
                 // With verbose, stderr is read line by line for progress, and only the last line
                 // read is returned.
@@ -897,7 +898,6 @@ namespace bravonex
                     if (!stopButton.Enabled)
                         p.Kill();
                 }
-                p.Close();
             }
             catch (Exception ex)
             {
@@ -911,6 +911,8 @@ namespace bravonex
                     reader.Close();
                     reader.Dispose();
                 }
+                if (p != null)
+                    p.Close();
             }
             return output;
         }
