@@ -505,7 +505,7 @@ namespace bravonex
                                 // file names sort in page order. With 120 pages, page 7 becomes
                                 // "page - 007". In multiple mode the width comes from how many
                                 // pages were picked, not from the largest page number.
-                                string png_file = "page" + " - " + page.ToString().PadLeft((int)(Page_Total.ToString().Length), '0');
+                                string page_name = "page" + " - " + page.ToString().PadLeft((int)(Page_Total.ToString().Length), '0');
 
                                 if (jpgRadioButton.Checked)
                                 {
@@ -513,7 +513,7 @@ namespace bravonex
                                     {
                                         using (System.Drawing.Bitmap myBitmap = new System.Drawing.Bitmap(Temp_TIFF))
                                         {
-                                            myBitmap.Save(System.IO.Path.GetFullPath(out_path + png_file + ".jpg"), ImageFormat.Jpeg);
+                                            myBitmap.Save(System.IO.Path.GetFullPath(out_path + page_name + ".jpg"), ImageFormat.Jpeg);
                                             done = true;
                                         }
                                     }
@@ -527,7 +527,7 @@ namespace bravonex
                                     {
                                         using (System.Drawing.Bitmap myBitmap = new System.Drawing.Bitmap(Temp_TIFF))
                                         {
-                                            myBitmap.Save(System.IO.Path.GetFullPath(out_path + png_file + ".png"), ImageFormat.Png);
+                                            myBitmap.Save(System.IO.Path.GetFullPath(out_path + page_name + ".png"), ImageFormat.Png);
                                             done = true;
                                         }
                                     }
@@ -544,11 +544,11 @@ namespace bravonex
                                             // The image goes under images\ and the page HTML sits
                                             // in the folder root, so the relative src in the HTML,
                                             // with a URL's slash, points at the image.
-                                            string htm_file = @"images\" + png_file + ".jpg";
-                                            myBitmap.Save(System.IO.Path.GetFullPath(out_path + htm_file), ImageFormat.Jpeg);
+                                            string image_file = @"images\" + page_name + ".jpg";
+                                            myBitmap.Save(System.IO.Path.GetFullPath(out_path + image_file), ImageFormat.Jpeg);
 
-                                            string input = "<html><title>" + png_file + "</title><body><img src=\"" + htm_file.Replace('\\', '/') + "\" style=\"height:100%\" /></body></html>";
-                                            System.IO.File.WriteAllText(out_path + png_file + ".html", input);
+                                            string input = "<html><title>" + page_name + "</title><body><img src=\"" + image_file.Replace('\\', '/') + "\" style=\"height:100%\" /></body></html>";
+                                            System.IO.File.WriteAllText(out_path + page_name + ".html", input);
                                             done = true;
                                         }
                                     }
@@ -800,11 +800,11 @@ namespace bravonex
                     int pos = output.IndexOf("-------- page ");
                     if (pos >= 0)
                     {
-                        int len = output.IndexOf("-------", pos + 14);
-                        if ((len > pos) && ((len - pos - 14) > 0))
+                        int end = output.IndexOf("-------", pos + 14);
+                        if ((end > pos) && ((end - pos - 14) > 0))
                         {
-                            page = output.Substring(pos + 14, len - pos - 14).Trim();
-                            output = output.Substring(len + 7);
+                            page = output.Substring(pos + 14, end - pos - 14).Trim();
+                            output = output.Substring(end + 7);
                         }
                     }
                 }
@@ -963,11 +963,11 @@ namespace bravonex
 
             if (System.IO.File.Exists(Temp_IFF))
             {
-                using (StreamReader m_streamReader = System.IO.File.OpenText(Temp_IFF))
+                using (StreamReader reader = System.IO.File.OpenText(Temp_IFF))
                 {
                     int i = 0;
-                    string path;
-                    while ((path = m_streamReader.ReadLine()) != null)
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
                     {
                         i++;
                         if (i <= 2)
@@ -978,16 +978,16 @@ namespace bravonex
                                 // The text between " files" and "pages)" is taken as the count, so
                                 // "... 12 files 10 pages)" gives 10. pos + 6 keeps the space
                                 // before the number, and Trim removes it.
-                                int pos = path.IndexOf("Document directory (");
+                                int pos = line.IndexOf("Document directory (");
                                 if (pos > 0)
                                 {
-                                    pos = path.IndexOf(" files ", pos);
+                                    pos = line.IndexOf(" files ", pos);
                                     if (pos > 0)
                                     {
-                                        int blen = path.IndexOf("pages)", pos);
-                                        if ((blen > pos) && ((blen - pos - 6) > 0))
+                                        int end = line.IndexOf("pages)", pos);
+                                        if ((end > pos) && ((end - pos - 6) > 0))
                                         {
-                                            string page = path.Substring(pos + 6, blen - pos - 6).Trim();
+                                            string page = line.Substring(pos + 6, end - pos - 6).Trim();
                                             int page_count = 0;
                                             if (int.TryParse(page, out page_count))
                                             {
@@ -1081,10 +1081,10 @@ namespace bravonex
                             int pos = output.IndexOf("Cannot decode page ");
                             if (pos >= 0)
                             {
-                                int len = output.IndexOf(".", pos + 19);
-                                if ((len > pos) && ((len - pos - 19) > 0))
+                                int end = output.IndexOf(".", pos + 19);
+                                if ((end > pos) && ((end - pos - 19) > 0))
                                 {
-                                    page = output.Substring(pos + 19, len - pos - 19).Trim();
+                                    page = output.Substring(pos + 19, end - pos - 19).Trim();
                                     page_count = 0;
                                     if (int.TryParse(page, out page_count))
                                     {
@@ -1189,7 +1189,7 @@ namespace bravonex
             this.allPagesRadioButton = new RadioButton();
             this.stopButton = new Button();
             this.imageGroupBox = new GroupBox();
-            this.label1 = new Label();
+            this.qualityRangeLabel = new Label();
             this.qualityLabel = new Label();
             this.qualityNumericUpDown = new NumericUpDown();
             this.djvuGroupBox.SuspendLayout();
@@ -1416,7 +1416,7 @@ namespace bravonex
             this.stopButton.Text = "Stop";
             this.stopButton.UseVisualStyleBackColor = true;
             this.stopButton.Click += new EventHandler(this.stopButton_Click);
-            this.imageGroupBox.Controls.Add(this.label1);
+            this.imageGroupBox.Controls.Add(this.qualityRangeLabel);
             this.imageGroupBox.Controls.Add(this.qualityLabel);
             this.imageGroupBox.Controls.Add(this.qualityNumericUpDown);
             this.imageGroupBox.Location = new System.Drawing.Point(12, 224);
@@ -1425,12 +1425,12 @@ namespace bravonex
             this.imageGroupBox.TabIndex = 2;
             this.imageGroupBox.TabStop = false;
             this.imageGroupBox.Text = "Image Options";
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(154, 26);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(125, 12);
-            this.label1.TabIndex = 20;
-            this.label1.Text = "(between 25 and 150)";
+            this.qualityRangeLabel.AutoSize = true;
+            this.qualityRangeLabel.Location = new System.Drawing.Point(154, 26);
+            this.qualityRangeLabel.Name = "qualityRangeLabel";
+            this.qualityRangeLabel.Size = new System.Drawing.Size(125, 12);
+            this.qualityRangeLabel.TabIndex = 20;
+            this.qualityRangeLabel.Text = "(between 25 and 150)";
             this.qualityLabel.AutoSize = true;
             this.qualityLabel.Location = new System.Drawing.Point(10, 26);
             this.qualityLabel.Name = "qualityLabel";
@@ -1517,6 +1517,6 @@ namespace bravonex
         private GroupBox imageGroupBox;
         private Label qualityLabel;
         private NumericUpDown qualityNumericUpDown;
-        private Label label1;
+        private Label qualityRangeLabel;
     }
 }
