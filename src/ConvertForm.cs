@@ -429,7 +429,7 @@ namespace bravonex
 
                                 // The user is asked only once, at the first existing page file.
                                 // Yes overwrites all of them; No cancels the whole run.
-                                if (System.IO.File.Exists(out_path + "page" + " - " + page.ToString().PadLeft((int)(Page_Total.ToString().Length), '0') + pic_format))
+                                if (System.IO.File.Exists(out_path + "page" + " - " + page.ToString().PadLeft(Page_Total.ToString().Length, '0') + pic_format))
                                 {
                                     if (MessageBox.Show("Some output files already exists, do you want to overwrite it?", 
                                         "Question", MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
@@ -505,7 +505,7 @@ namespace bravonex
                                 // file names sort in page order. With 120 pages, page 7 becomes
                                 // "page - 007". In multiple mode the width comes from how many
                                 // pages were picked, not from the largest page number.
-                                string page_name = "page" + " - " + page.ToString().PadLeft((int)(Page_Total.ToString().Length), '0');
+                                string page_name = "page" + " - " + page.ToString().PadLeft(Page_Total.ToString().Length, '0');
 
                                 if (jpgRadioButton.Checked)
                                 {
