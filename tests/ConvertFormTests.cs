@@ -27,6 +27,10 @@ namespace bravonex.Tests
         static readonly string[] PdfWidths = { "72.0000", "86.4000", "100.8000" };
         static readonly string Data = MakeBooks();
         static string Book => Path.Combine(Data, "book.djvu");
+        // Starts the runtime's timer thread while the tests run: xunit's runner first asks for a
+        // timer as the run ends, and Mono 6.8 aborts the process if that thread is still starting
+        // when Main returns.
+        static readonly bool TimerStarted = System.Threading.Tasks.Task.Delay(1).Wait(1000);
 
         readonly string dir = Path.Combine(Path.GetTempPath(), "djvu-tests-" + Guid.NewGuid().ToString("N"));
         readonly List<string> boxes = new List<string>();
